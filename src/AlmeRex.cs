@@ -93,7 +93,12 @@ namespace Resto.Front.Api.AlmeRex
                     .Notifications
                     .BillChequePrinting
                     .Subscribe(
-                        id => null as BillCheque));
+                        id =>
+                        {
+                            MilaZaApi.BillCheque(id);
+                            return null as BillCheque;
+                        }));
+                subscriptions.Add(PluginContext.Notifications.OrderChanged.Subscribe(this));
                 //Хранилище данных чека
                 OrderData = new ListStorage<StorageData>("data.json");
                 Counter = new Storage<CashRegisterCounter>("counter.json");

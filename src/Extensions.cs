@@ -215,7 +215,7 @@ namespace Resto.Front.Api.AlmeRex
 
         private static Dictionary<string, object> GetCode(Resto.Front.Api.Data.Assortment.IProduct product, bool prepayment = false)
         {
-            return null;
+            return new Dictionary<string, object> { { prepayment ? "prepayment" : "code", product.Number } };
         }
 
         /// <summary>

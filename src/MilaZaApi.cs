@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Text;
@@ -185,7 +186,7 @@ namespace Resto.Front.Api.AlmeRex
         /// Returns (date, uid) of the oldest stored document, or two empty strings on any failure.
         /// Any exception is logged and swallowed.
         /// </summary>
-        internal static (string, string) GetOldestDocument()
+        internal static (string date, string uid) GetOldestDocument()
         {
             try
             {
@@ -598,11 +599,9 @@ namespace Resto.Front.Api.AlmeRex
                 decimal sum_dsc = 0;
                 foreach (var c in same_items)
                 {
-                    // Swapping "." for "," assumes the current culture uses a comma as the decimal
-                    // separator. Under a dot culture decimal.Parse reads the comma as a group
-                    // separator instead, which gives wrong values.
-                    sum_qty += decimal.Parse(c.quantity.Replace(".", ","));
-                    sum_dsc += decimal.Parse(c.discount.Replace(".", ","));
+                    // The service's amounts use "." as the separator whatever the current culture.
+                    sum_qty += decimal.Parse(c.quantity, CultureInfo.InvariantCulture);
+                    sum_dsc += decimal.Parse(c.discount, CultureInfo.InvariantCulture);
                 }
                 // A positive total discount goes to discount and a negative one becomes markup.
                 // Discounts of 1.50 and -2.00 sum to -0.50, which gives discount 0.00 and markup
@@ -718,6 +717,43 @@ namespace Resto.Front.Api.AlmeRex
 
         public static void SetHeader()
         {
+            Message request = new Message
+            {
+                address = "ik.service.token",
+                type = MessageType.Send,
+                headers = GetHeaders(
+                    "tokens.refresh", "true",
+                    "token", Token,
+                    "action", "set_header"),
+                data = JObject.FromObject(new
+                {
+                    trade_point_name = tradeName
+                })
+            };
+
+            var response = Send(request, out string error);
+            if (!string.IsNullOrEmpty(error))
+                return;
+            error = CheckError(response, out string error_code);
+        }
+
+        internal static void ClearSession(string session)
+        {
+            Message request = new Message
+            {
+                address = "ik.service.token.authority",
+                type = MessageType.Send,
+                headers = GetHeaders(
+                    "tokens.refresh", "true",
+                    "token", Token,
+                    "action", "clear_session",
+                    "session", session)
+            };
+
+            var response = Send(request, out string error);
+            if (!string.IsNullOrEmpty(error))
+                return;
+            error = CheckError(response, out string error_code);
         }
 
         internal static void PrintText(string text)
