@@ -49,7 +49,7 @@ namespace Resto.Front.Api.Data.Common
 
 namespace Resto.Front.Api.Data.Payments
 {
-    public enum PaymentTypeKind { Cash, Card, Credit, Prepay }
+    public enum PaymentTypeKind { Cash, Card }
 
     public interface IPaymentType
     {

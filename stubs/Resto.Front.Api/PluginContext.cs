@@ -107,7 +107,6 @@ namespace Resto.Front.Api
 
     public class Observable<T> : Subscribers<IObserver<T>>, IObservable<T>
     {
-        public void Publish(T value) => Handlers.ForEach(observer => observer.OnNext(value));
     }
 
     class Unsubscriber : IDisposable
