@@ -3,9 +3,11 @@ using System.Globalization;
 using System.Linq;
 using System.Threading;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Resto.Front.Api.Data.Common;
 using Resto.Front.Api.Data.Device.Tasks;
 using Resto.Front.Api.Data.Orders;
+using Resto.Front.Api.Data.Payments;
 using Resto.Front.Api.Exceptions;
 using Resto.Front.Api.Host;
 using Xunit;
@@ -54,6 +56,48 @@ namespace Resto.Front.Api.AlmeRex.Tests
             Assert.Equal(5m, MilaZaApi.GetIncomeSum());
             Assert.Equal(5m, Counter().cash);
             Assert.Equal(5m, Counter().income);
+        }
+
+        [Fact]
+        public void RefundOfAPrepaidOrderPaysEachPrepaymentBackByItsKindOrAllInCash()
+        {
+            Register.DoCheque(Cheque(Guid.NewGuid(), 20m, 0m, Line("101", "Кофе", 2.50m, 8)), View);
+            var order = new HostOrder
+            {
+                Payments = new IPaymentItem[]
+                {
+                    new PaymentItem { IsPrepay = true, Sum = 6m, Type = new PaymentType { Kind = PaymentTypeKind.Card, Name = "Visa" } },
+                    new PaymentItem { IsPrepay = true, Sum = 4m, Type = new PaymentType { Kind = PaymentTypeKind.Cash, Name = "Наличные" } }
+                }
+            };
+            ChequeTask Refund(Guid orderId, decimal prepayment)
+            {
+                var task = Cheque(orderId, 0m, 0m, Line("101", "Кофе", 2.50m, prepayment / 2.50m));
+                task.IsRefund = true;
+                task.PrepaymentSum = prepayment;
+                return task;
+            }
+            PluginContext.Operations.Orders.Add(order);
+            try
+            {
+                Register.DoCheque(Refund(order.Id, 10m), View);
+
+                Assert.Equal("  cash 4.00, cashless 6.00, other 0.00, change 0.00", Service.Printed.Last());
+                Assert.Equal(16m, MilaZaApi.GetCashSum().Single().cash);
+                MilaZaApi.GetReceipt(null, 2);
+                var receipt = JObject.Parse(PluginContext.Log.Lines.Last().Split(new[] { " - " }, 2, StringSplitOptions.None)[1]);
+                Assert.Equal(new[] { "cashless 6.00 Visa", "cash 4.00 " },
+                    receipt["data"]["content"]["payments"].Select(payment => payment["payment_type"] + " " + payment["value"] + " " + payment["name"]));
+
+                Register.DoCheque(Refund(Guid.NewGuid(), 5m), View);
+
+                Assert.Equal("  cash 5.00, cashless 0.00, other 0.00, change 0.00", Service.Printed.Last());
+                Assert.Equal(11m, MilaZaApi.GetCashSum().Single().cash);
+            }
+            finally
+            {
+                PluginContext.Operations.Orders.Clear();
+            }
         }
 
         [Fact]

@@ -38,6 +38,19 @@ namespace Resto.Front.Api.Host
         public IReadOnlyList<IPaymentItem> Payments { get; set; } = new List<IPaymentItem>();
     }
 
+    public class PaymentType : IPaymentType
+    {
+        public PaymentTypeKind Kind { get; set; }
+        public string Name { get; set; }
+    }
+
+    public class PaymentItem : IPaymentItem
+    {
+        public bool IsPrepay { get; set; }
+        public decimal Sum { get; set; }
+        public IPaymentType Type { get; set; }
+    }
+
     public class OrderModifierItem : IOrderModifierItem
     {
         public IProduct Product { get; set; }
