@@ -56,7 +56,8 @@ namespace Resto.Front.Api.AlmeRex
                 })
             };
             
-            var response = Send(request, out error);
+            // No retry: a "not authorized" reply to this request would re-authorize without end.
+            var response = Send(request, out error, false);
             // On a transport failure error_code stays null, so callers can tell a network failure
             // from a service error.
             error_code = null;
@@ -465,8 +466,9 @@ namespace Resto.Front.Api.AlmeRex
             {
                 var json = JsonConvert.SerializeObject(request);
                 PluginContext.Log.Info("Request " + id + " - " + MaskSecrets(request));
-                var app = new WebClient { Encoding = Encoding.UTF8, Headers = { "Content-type:application/json" } };
-                string result = app.UploadString(Server, json);
+                string result;
+                using (var app = new WebClient { Encoding = Encoding.UTF8, Headers = { "Content-type:application/json" } })
+                    result = app.UploadString(Server, json);
                 PluginContext.Log.Info("Response " + id++ + " - " + result);
                 error = null;
 

@@ -335,7 +335,7 @@ namespace Resto.Front.Api.AlmeRex
 					if (chequeTask.IsRefund)
 					{
                         deposit = MilaZaApi.Refund(GetRefundRequests(chequeTask), out error_code);
-                        CheckError(error_code);
+                        CheckErrorPayment(error_code);
 					}
                     else
 					{

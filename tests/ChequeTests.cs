@@ -5,6 +5,7 @@ using System.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Resto.Front.Api.Data.Common;
+using Resto.Front.Api.Data.Device;
 using Resto.Front.Api.Data.Device.Tasks;
 using Resto.Front.Api.Data.Orders;
 using Resto.Front.Api.Data.Payments;
@@ -56,6 +57,11 @@ namespace Resto.Front.Api.AlmeRex.Tests
             Assert.Equal(5m, MilaZaApi.GetIncomeSum());
             Assert.Equal(5m, Counter().cash);
             Assert.Equal(5m, Counter().income);
+
+            var tooMuch = Cheque(Guid.NewGuid(), 50m, 0m, Line("303", "Ужин", 50m, 1));
+            tooMuch.IsRefund = true;
+            Assert.Throws<PaymentActionFailedException>(() => Register.DoCheque(tooMuch, View));
+            Assert.Equal(State.Started, Register.GetDeviceInfo().State);
         }
 
         [Fact]

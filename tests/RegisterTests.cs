@@ -1,5 +1,8 @@
 using System;
 using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading;
 using Resto.Front.Api.Data.Device;
 using Resto.Front.Api.Data.Device.Settings;
 using Resto.Front.Api.Exceptions;
@@ -57,6 +60,37 @@ namespace Resto.Front.Api.AlmeRex.Tests
             noService.Start();
             Assert.Equal(State.Stopped, noService.GetDeviceInfo().State);
             Assert.False(string.IsNullOrEmpty(noService.GetDeviceInfo().Comment));
+
+            // A service that answers the authorize request itself with "not authorized". It closes
+            // after three answers, so that re-authorizing without end fails here and overflows no stack.
+            var url = "http://127.0.0.1:" + FreePort() + "/tsrv";
+            var listener = new HttpListener();
+            listener.Prefixes.Add(url + "/");
+            listener.Start();
+            var answered = 0;
+            new Thread(() =>
+            {
+                try
+                {
+                    while (answered < 3)
+                    {
+                        var context = listener.GetContext();
+                        answered++;
+                        var reply = Encoding.UTF8.GetBytes("{\"type\":\"error\",\"data\":{\"name\":\"AVQFR_SESSION_NOT_AUTHORIZED\"}}");
+                        context.Response.OutputStream.Write(reply, 0, reply.Length);
+                        context.Response.Close();
+                    }
+                    listener.Close();
+                }
+                catch (Exception)
+                {
+                }
+            }) { IsBackground = true }.Start();
+            var notAuthorized = Create(Settings(url, Pin));
+            notAuthorized.Start();
+            Assert.Equal(State.Stopped, notAuthorized.GetDeviceInfo().State);
+            Assert.Equal(1, answered);
+            listener.Close();
         }
 
         [Fact]
