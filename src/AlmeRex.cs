@@ -181,7 +181,7 @@ namespace Resto.Front.Api.AlmeRex
                         .CafeSessionClosing
                         .Subscribe((obj) =>
                         {
-                              OrderData.RemoveAllata();
+                              OrderData.RemoveAllData();
                               Counter.RemoveAllData();
                         }));
             }
@@ -488,7 +488,7 @@ namespace Resto.Front.Api.AlmeRex
             storage.Save();
         }
 
-        internal void RemoveAllata()
+        internal void RemoveAllData()
         {
             storage.RemoveAllData();
         }

@@ -161,7 +161,7 @@ namespace Resto.Front.Api.AlmeRex.Tests
             Assert.Equal(7m, new Storage<CashRegisterCounter>("counter.json").GetData().income);
             Assert.Equal(4, new ListStorage<StorageData>("data.json").GetData(orderId).number);
 
-            AlmeRex.OrderData.RemoveAllata();
+            AlmeRex.OrderData.RemoveAllData();
             AlmeRex.Counter.RemoveAllData();
 
             Assert.Equal(0m, new Storage<CashRegisterCounter>("counter.json").GetData().cash);
