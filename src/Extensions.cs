@@ -90,16 +90,16 @@ namespace Resto.Front.Api.AlmeRex
 
                     // Each modifier becomes its own receipt line right after its product, priced
                     // and discounted on its own Amount.
-                    foreach (var itemМodifier in item1.AssignedModifiers)
+                    foreach (var itemModifier in item1.AssignedModifiers)
                     {
                         orderRequest.order.items.Add(new Item
                         {
-                            name = itemМodifier.Product.Name,
-                            code = GetCode(itemМodifier.Product, prepayment),
-                            price = itemМodifier.Price.ToString("0.00").Replace(",", "."),
-                            quantity = itemМodifier.Amount.ToString("0.000").Replace(",", "."),
-                            discount = (Math.Round(itemМodifier.Price * itemМodifier.Amount, 2, MidpointRounding.AwayFromZero) - itemМodifier.ResultSum).ToString("0.00").Replace(",", "."),
-                            tax_rate = GetTaxRate(itemМodifier.TaxPercent)
+                            name = itemModifier.Product.Name,
+                            code = GetCode(itemModifier.Product, prepayment),
+                            price = itemModifier.Price.ToString("0.00").Replace(",", "."),
+                            quantity = itemModifier.Amount.ToString("0.000").Replace(",", "."),
+                            discount = (Math.Round(itemModifier.Price * itemModifier.Amount, 2, MidpointRounding.AwayFromZero) - itemModifier.ResultSum).ToString("0.00").Replace(",", "."),
+                            tax_rate = GetTaxRate(itemModifier.TaxPercent)
 
                         });
                     }
@@ -128,16 +128,16 @@ namespace Resto.Front.Api.AlmeRex
 
                         });
 
-                        foreach (var itemМodifier in item1.PrimaryComponent.Modifiers)
+                        foreach (var itemModifier in item1.PrimaryComponent.Modifiers)
                         {
                             orderRequest.order.items.Add(new Item
                             {
-                                name = itemМodifier.Product.Name,
-                                code = GetCode(itemМodifier.Product, prepayment),
-                                price = itemМodifier.Price.ToString("0.00").Replace(",", "."),
-                                quantity = itemМodifier.Amount.ToString("0.000").Replace(",", "."),
-                                discount = (Math.Round(itemМodifier.Price * itemМodifier.Amount, 2, MidpointRounding.AwayFromZero) -itemМodifier.ResultSum).ToString("0.00").Replace(",", "."), 
-                                tax_rate = GetTaxRate(itemМodifier.TaxPercent)
+                                name = itemModifier.Product.Name,
+                                code = GetCode(itemModifier.Product, prepayment),
+                                price = itemModifier.Price.ToString("0.00").Replace(",", "."),
+                                quantity = itemModifier.Amount.ToString("0.000").Replace(",", "."),
+                                discount = (Math.Round(itemModifier.Price * itemModifier.Amount, 2, MidpointRounding.AwayFromZero) -itemModifier.ResultSum).ToString("0.00").Replace(",", "."), 
+                                tax_rate = GetTaxRate(itemModifier.TaxPercent)
                             });
                         }
                     }
@@ -155,30 +155,30 @@ namespace Resto.Front.Api.AlmeRex
 
                         });
 
-                        foreach (var itemМodifier in item1.SecondaryComponent.Modifiers)
+                        foreach (var itemModifier in item1.SecondaryComponent.Modifiers)
                         {
                             orderRequest.order.items.Add(new Item
                             {
-                                name = itemМodifier.Product.Name,
-                                code = GetCode(itemМodifier.Product, prepayment),
-                                price = itemМodifier.Price.ToString("0.00").Replace(",", "."),
-                                quantity = itemМodifier.Amount.ToString("0.000").Replace(",", "."),
-                                discount = (Math.Round(itemМodifier.Price * itemМodifier.Amount, 2, MidpointRounding.AwayFromZero) -itemМodifier.ResultSum).ToString("0.00").Replace(",", "."),
-                                tax_rate = GetTaxRate(itemМodifier.TaxPercent)
+                                name = itemModifier.Product.Name,
+                                code = GetCode(itemModifier.Product, prepayment),
+                                price = itemModifier.Price.ToString("0.00").Replace(",", "."),
+                                quantity = itemModifier.Amount.ToString("0.000").Replace(",", "."),
+                                discount = (Math.Round(itemModifier.Price * itemModifier.Amount, 2, MidpointRounding.AwayFromZero) -itemModifier.ResultSum).ToString("0.00").Replace(",", "."),
+                                tax_rate = GetTaxRate(itemModifier.TaxPercent)
                             });
                         }
                     }
 
-                    foreach (var itemМodifier in item1.CommonModifiers)
+                    foreach (var itemModifier in item1.CommonModifiers)
                     {
                         orderRequest.order.items.Add(new Item
                         {
-                            name = itemМodifier.Product.Name,
-                            code = GetCode(itemМodifier.Product, prepayment),
-                            price = itemМodifier.Price.ToString("0.00").Replace(",", "."),
-                            quantity = itemМodifier.Amount.ToString("0.000").Replace(",", "."),
-                            discount = (Math.Round(itemМodifier.Price * itemМodifier.Amount, 2, MidpointRounding.AwayFromZero) - itemМodifier.ResultSum).ToString("0.00").Replace(",", "."), 
-                            tax_rate = GetTaxRate(itemМodifier.TaxPercent)
+                            name = itemModifier.Product.Name,
+                            code = GetCode(itemModifier.Product, prepayment),
+                            price = itemModifier.Price.ToString("0.00").Replace(",", "."),
+                            quantity = itemModifier.Amount.ToString("0.000").Replace(",", "."),
+                            discount = (Math.Round(itemModifier.Price * itemModifier.Amount, 2, MidpointRounding.AwayFromZero) - itemModifier.ResultSum).ToString("0.00").Replace(",", "."), 
+                            tax_rate = GetTaxRate(itemModifier.TaxPercent)
                         });
                     }
                 }
