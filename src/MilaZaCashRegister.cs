@@ -86,12 +86,12 @@ namespace Resto.Front.Api.AlmeRex
 					MilaZaApi.ClearSession(Settings.Default.session);
 				}
 
-				string json, error_code;
-				MilaZaApi.Authorize(out json, out error_code);
+				string error, error_code;
+				MilaZaApi.Authorize(out error, out error_code);
 
 				PluginContext.Log.Info("ErrorCode: " + error_code);
 
-				if (error_code != "AVQFR_SESSION_ALREADY_AUTHORIZED" && !CheckError(json))
+				if (error_code != "AVQFR_SESSION_ALREADY_AUTHORIZED" && !CheckError(error))
 				{
 					PluginContext.Log.Info("error_code != \"AVQFR_SESSION_ALREADY_AUTHORIZED\" - " + (error_code != "AVQFR_SESSION_ALREADY_AUTHORIZED"));
 
@@ -114,17 +114,17 @@ namespace Resto.Front.Api.AlmeRex
 
 		public void DoOpenSession(IUser user, IViewManager viewManager)
 		{
-			string json, error_code;
-			MilaZaApi.OpenSession(out json, out error_code);
+			string error, error_code;
+			MilaZaApi.OpenSession(out error, out error_code);
 			if (!string.IsNullOrEmpty(error_code) && error_code == "AVQFR_SHIFT_IS_OPENED")
 			{
-				MilaZaApi.CloseSession(user.Name, out json);
-				MilaZaApi.OpenSession(out json, out error_code);
+				MilaZaApi.CloseSession(user.Name, out error);
+				MilaZaApi.OpenSession(out error, out error_code);
 			}
 			if (!string.IsNullOrEmpty(error_code) && error_code == "AVQFR_SHIFT_IS_OPENED")
 				return;
 
-			CheckError(json);
+			CheckError(error);
 		}
         private bool CheckError(string error)
         {
@@ -172,18 +172,18 @@ namespace Resto.Front.Api.AlmeRex
 
 		public CashRegisterResult GetCashRegisterData()
 		{
-			var report = MilaZaApi.XReport(out var json, out var error_code);
+			var report = MilaZaApi.XReport(out var error, out var error_code);
 			if (error_code == "AVQFR_SHIFT_IS_CLOSED") return new CashRegisterResult();
 		
 
-			CheckError(json);
+			CheckError(error);
 			return new CashRegisterResult(GetCashSum(report), GetIncomeSum(report), this.shift_number, this.serial, report.number);
 		}
 
 		public CashRegisterResult DoZReport(ICafeSession session, IUser user, bool printEklzReport, IViewManager viewManager)
 		{
-            var report = MilaZaApi.CloseSession(user.Name, out var json);
-            this.CheckError(json);
+            var report = MilaZaApi.CloseSession(user.Name, out var error);
+            this.CheckError(error);
 			return new CashRegisterResult(GetCashSum(report), GetIncomeSum(report), shift_number, this.serial, report.number);
 		}
 
@@ -194,8 +194,8 @@ namespace Resto.Front.Api.AlmeRex
 
 		public CashRegisterResult DoXReport(IUser user, IViewManager viewManager)
 		{
-			var report = MilaZaApi.XReportPrint(out var json);
-			this.CheckError(json);
+			var report = MilaZaApi.XReportPrint(out var error);
+			this.CheckError(error);
 			return new CashRegisterResult(GetCashSum(report), GetIncomeSum(report), shift_number, serial, report.number);
 		}
 
@@ -216,13 +216,13 @@ namespace Resto.Front.Api.AlmeRex
 		public CashRegisterResult DoPayIn(decimal sum, IUser cashier, IViewManager viewManager)
 		{
 			PluginContext.Log.InfoFormat("Pay In: '{0} ({1})'", sum, cashier?.Name);
-			var response = MilaZaApi.PayIn(sum, cashier.Name, out var json, out var error_code);
+			var response = MilaZaApi.PayIn(sum, cashier.Name, out var error, out var error_code);
 			if (error_code == "AVQFR_SHIFT_IS_CLOSED") return new CashRegisterResult();
-			CheckError(json);
+			CheckError(error);
 
-			var report = MilaZaApi.XReport(out json, out error_code);
+			var report = MilaZaApi.XReport(out error, out error_code);
 			if (error_code == "AVQFR_SHIFT_IS_CLOSED") return new CashRegisterResult();
-			CheckError(json);
+			CheckError(error);
 
 			shift_number = response.header.shift_number;
 
@@ -231,11 +231,11 @@ namespace Resto.Front.Api.AlmeRex
 
 		public CashRegisterResult DoPayOut(decimal sum, IUser cashier, IViewManager viewManager)
 		{
-			var response = MilaZaApi.PayOut(sum, cashier.Name, out var json);
-			CheckError(json);
+			var response = MilaZaApi.PayOut(sum, cashier.Name, out var error);
+			CheckError(error);
 
-			var report = MilaZaApi.XReport(out json, out var error_code);		
-			CheckError(json);
+			var report = MilaZaApi.XReport(out error, out var error_code);		
+			CheckError(error);
 
 			shift_number = response.header.shift_number;
 			return new CashRegisterResult(GetCashSum(report), GetIncomeSum(report), shift_number, this.serial, report.number);
@@ -330,12 +330,12 @@ namespace Resto.Front.Api.AlmeRex
 					var og_save = AlmeRex.OrderData.GetData(chequeTask.OrderId);
 
 					Deposit deposit = null;
-					string error_code = null;
+					string error = null;
 
 					if (chequeTask.IsRefund)
 					{
-                        deposit = MilaZaApi.Refund(GetRefundRequests(chequeTask), out error_code);
-                        CheckErrorPayment(error_code);
+                        deposit = MilaZaApi.Refund(GetRefundRequests(chequeTask), out error);
+                        CheckErrorPayment(error);
 					}
                     else
 					{
@@ -346,16 +346,16 @@ namespace Resto.Front.Api.AlmeRex
 						if(!number.HasValue)
 							throw new PaymentActionFailedException("Не введен номер чека");
 
-						deposit = MilaZaApi.Cancellation(number.Value, chequeTask.CashierName, out error_code);										
+						deposit = MilaZaApi.Cancellation(number.Value, chequeTask.CashierName, out error);										
 					}
-                    CheckErrorPayment(error_code);
+                    CheckErrorPayment(error);
 
                     AlmeRex.ChangeCounter(-chequeTask.CashPayment,
                         -(chequeTask.CashPayment +
                           chequeTask.CardPayments.Sum(a => a.Sum)));
 
-                    var report = MilaZaApi.XReport(out error_code, out var json);
-					CheckErrorPayment(error_code);
+                    var report = MilaZaApi.XReport(out error, out var error_code);
+					CheckErrorPayment(error);
 
                     return new CashRegisterResult(
                             GetCashSum(report),
@@ -372,7 +372,7 @@ namespace Resto.Front.Api.AlmeRex
 				if (!chequeTask.IsRefund && !chequeTask.IsCancellation)
 				{
 					decimal service = 0;
-					string error_code = null;
+					string error = null;
 					Deposit deposit = null;
 					if (!string.IsNullOrEmpty(Settings.Default.cash_service_article))
 					{
@@ -381,15 +381,15 @@ namespace Resto.Front.Api.AlmeRex
 							PluginContext.Log.Info("Issuing Cash");
 							var remove = chequeTask.Sales.FirstOrDefault(x => x.Code == Settings.Default.cash_service_article);
 							service = remove?.Sum ?? 0;
-							deposit = MilaZaApi.IssuingCash(remove.Sum ?? 0, chequeTask.CashierName, out error_code);
-                            CheckErrorPayment(error_code);
+							deposit = MilaZaApi.IssuingCash(remove.Sum ?? 0, chequeTask.CashierName, out error);
+                            CheckErrorPayment(error);
 							chequeTask.Sales.Remove(remove);
 						}
 
 					}
 					if (chequeTask.Sales.Count > 0) {
-						deposit = MilaZaApi.Sale(GetSaleRequest(chequeTask, service), chequeTask.OrderId, chequeTask.PrepaymentIds.Count > 0, out error_code, chequeTask.OfdEmail, chequeTask.TextAfterCheque, chequeTask.IsOfdElectronicChequeOnly);
-                        CheckErrorPayment(error_code);
+						deposit = MilaZaApi.Sale(GetSaleRequest(chequeTask, service), chequeTask.OrderId, chequeTask.PrepaymentIds.Count > 0, out error, chequeTask.OfdEmail, chequeTask.TextAfterCheque, chequeTask.IsOfdElectronicChequeOnly);
+                        CheckErrorPayment(error);
 						PluginContext.Log.Info("Extra: " + deposit.extra);
 					}
 
@@ -402,8 +402,8 @@ namespace Resto.Front.Api.AlmeRex
 
 					AlmeRex.OrderData.AddData(new StorageData { orderId = chequeTask.OrderId, number = deposit.header.number });
 
-					var report = MilaZaApi.XReport(out error_code, out var json);
-					CheckErrorPayment(error_code);
+					var report = MilaZaApi.XReport(out error, out var error_code);
+					CheckErrorPayment(error);
 
 					return new CashRegisterResult(GetCashSum(report) + service,
 						GetIncomeSum(report),
