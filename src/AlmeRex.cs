@@ -292,21 +292,21 @@ namespace Resto.Front.Api.AlmeRex
 
         private string GetItemText(Item item)
         {
-            var name1 = item.name + " " + item.code?.FirstOrDefault().Value?.ToString();
-            var name2 = item.quantity + " * " + item.price + " = ";
+            var label = item.name + " " + item.code?.FirstOrDefault().Value?.ToString();
+            var value = item.quantity + " * " + item.price + " = ";
             // The service sends numbers with '.' as the separator. Swapping it for the current
             // culture's separator lets decimal.Parse read them under a culture that uses a comma.
             // For example, quantity "2.000", price "1.50" and discount "0.30" give 2 × 1.50 − 0.30
             // = "2.70". A missing discount counts as 0.
-            name2 += (decimal.Parse(item.quantity.Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator))* decimal.Parse(item.price.Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator)) - decimal.Parse((item.discount ?? "0").Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator))).ToString("0.00");
+            value += (decimal.Parse(item.quantity.Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator))* decimal.Parse(item.price.Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator)) - decimal.Parse((item.discount ?? "0").Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator))).ToString("0.00");
 
             // The discount line is left out only when the discount is null or exactly the text
             // "0.00".
             if (item.discount != null && item.discount != "0.00")
             {
-                return FormatLine(name1, name2) + FormatLine("", "Скидка: " + item.discount);
+                return FormatLine(label, value) + FormatLine("", "Скидка: " + item.discount);
             }
-            return FormatLine(name1, name2);
+            return FormatLine(label, value);
         }
 
         private string GetPaymentName(string payment_type)
@@ -322,21 +322,21 @@ namespace Resto.Front.Api.AlmeRex
             }
         }
 
-        private string FormatLine(string line1, string line2)
+        private string FormatLine(string label, string value)
         {
-            if (line2 == null)
-                line2 = "";
+            if (value == null)
+                value = "";
 
             // Lines are 65 characters wide, with the value right-aligned. For example, a
             // 6-character label and a 10-character value give a label padded to 55 characters plus
             // the value, 65 in total. If the two together reach 65 or more, they are joined by one
             // space instead.
-            var format = 65;
-            if (line1.Length + line2.Length < format)
+            var width = 65;
+            if (label.Length + value.Length < width)
             {
-                return line1.PadRight(format - line2.Length) + line2 + "\n";
+                return label.PadRight(width - value.Length) + value + "\n";
             }
-            return line1 + " " + line2 + "\n";
+            return label + " " + value + "\n";
         }
 
 
@@ -351,30 +351,30 @@ namespace Resto.Front.Api.AlmeRex
                 shift_number = (result as NumberInputDialogResult)?.Number;
             }
 
-            var result2 = obj.Item1.ShowInputDialog("Введите номер чека", InputDialogTypes.NumberInteger);
-            var shift_id = (result2 as NumberInputDialogResult)?.Number;
+            var receipt_result = obj.Item1.ShowInputDialog("Введите номер чека", InputDialogTypes.NumberInteger);
+            var receipt_number = (receipt_result as NumberInputDialogResult)?.Number;
 
             // Without a receipt number there is nothing to look up.
-            if (shift_id == null)
+            if (receipt_number == null)
                 return;
 
-            var response = MilaZaApi.GetReceipt(shift_number, shift_id);
+            var response = MilaZaApi.GetReceipt(shift_number, receipt_number);
             if (response != null)
             {
                 string text = GetChequeText(response);
 
                 // Empty lines are dropped here, so the paged view has no blank lines, unlike the
                 // single popup below.
-                var ch = text.Split(new char[] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
+                var lines = text.Split(new char[] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
                 // Receipts longer than 20 lines are shown in two popups. Printing is offered only
                 // after the second one, so declining the first cancels the print.
-                if (ch.Count() > 20)
+                if (lines.Count() > 20)
                 {
-                    if (obj.Item1.ShowYesNoPopup("Информация о чеке", ch.Take(20).Aggregate((a, b) => $"{a}\n{b}") + "\r\nПоказать далее?"))
+                    if (obj.Item1.ShowYesNoPopup("Информация о чеке", lines.Take(20).Aggregate((a, b) => $"{a}\n{b}") + "\r\nПоказать далее?"))
                     {
-                        if (obj.Item1.ShowYesNoPopup("Информация о чеке", ch.Skip(20).Aggregate((a, b) => $"{a}\n{b}") + "\r\nРаспечатать чек?"))
+                        if (obj.Item1.ShowYesNoPopup("Информация о чеке", lines.Skip(20).Aggregate((a, b) => $"{a}\n{b}") + "\r\nРаспечатать чек?"))
                         {
-                            MilaZaApi.PrintReceipt(shift_number, shift_id);
+                            MilaZaApi.PrintReceipt(shift_number, receipt_number);
                         }
                     }
                 }
@@ -382,7 +382,7 @@ namespace Resto.Front.Api.AlmeRex
                 {
                     if (obj.Item1.ShowYesNoPopup("Информация о чеке", text + "\r\nРаспечатать чек?"))
                     {
-                        MilaZaApi.PrintReceipt(shift_number, shift_id);
+                        MilaZaApi.PrintReceipt(shift_number, receipt_number);
                     }
                 }
             }

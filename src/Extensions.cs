@@ -71,7 +71,7 @@ namespace Resto.Front.Api.AlmeRex
             {
                 if (item is IOrderProductItem) // Только продукт
                 {
-                    var item1 = item as IOrderProductItem;
+                    var productItem = item as IOrderProductItem;
                     // Discount is the line's full price, price × amount rounded to 2 places away
                     // from zero, minus the final ResultSum. For example, 99.99 × 0.333 = 33.29667,
                     // which rounds to 33.30; with a ResultSum of 30.00 the discount is "3.30". It
@@ -79,18 +79,18 @@ namespace Resto.Front.Api.AlmeRex
                     // culture decimal comma into a dot, so every amount is sent with a dot.
                     orderRequest.order.items.Add(new Item
                     {
-                        name = item1.Product.Name,
-                        code = GetCode(item1.Product, prepayment),
-                        price = item1.Price.ToString("0.00").Replace(",", "."),
-                        quantity = item1.Amount.ToString("0.000").Replace(",", "."),
-                        discount = (Math.Round(item1.Price * item1.Amount, 2, MidpointRounding.AwayFromZero)- item1.ResultSum).ToString("0.00").Replace(",", "."),
-                        tax_rate = GetTaxRate(item1.TaxPercent)
+                        name = productItem.Product.Name,
+                        code = GetCode(productItem.Product, prepayment),
+                        price = productItem.Price.ToString("0.00").Replace(",", "."),
+                        quantity = productItem.Amount.ToString("0.000").Replace(",", "."),
+                        discount = (Math.Round(productItem.Price * productItem.Amount, 2, MidpointRounding.AwayFromZero)- productItem.ResultSum).ToString("0.00").Replace(",", "."),
+                        tax_rate = GetTaxRate(productItem.TaxPercent)
 
                     });
 
                     // Each modifier becomes its own receipt line right after its product, priced
                     // and discounted on its own Amount.
-                    foreach (var itemModifier in item1.AssignedModifiers)
+                    foreach (var itemModifier in productItem.AssignedModifiers)
                     {
                         orderRequest.order.items.Add(new Item
                         {
@@ -110,25 +110,25 @@ namespace Resto.Front.Api.AlmeRex
                 // common modifiers.
                 if (item is IOrderCompoundItem) // Составной продукт
                 {
-                    var item1 = item as IOrderCompoundItem;
+                    var compoundItem = item as IOrderCompoundItem;
 
-                    if (item1.PrimaryComponent != null)
+                    if (compoundItem.PrimaryComponent != null)
                     {
                         // Components take their quantity from the compound item's Amount, not
                         // their own, and the discount uses that same amount times the component
                         // price.
                         orderRequest.order.items.Add(new Item
                         {
-                            name = item1.PrimaryComponent.Product.Name,
-                            code = GetCode(item1.PrimaryComponent.Product, false),
-                            price = item1.PrimaryComponent.Price.ToString("0.00").Replace(",", "."),
-                            quantity = item1.Amount.ToString("0.000").Replace(",", "."),
-                            discount = (Math.Round(item1.PrimaryComponent.Price * item1.Amount, 2, MidpointRounding.AwayFromZero) - item1.PrimaryComponent.ResultSum).ToString("0.00").Replace(",", "."),
-                            tax_rate = GetTaxRate(item1.PrimaryComponent.TaxPercent)
+                            name = compoundItem.PrimaryComponent.Product.Name,
+                            code = GetCode(compoundItem.PrimaryComponent.Product, false),
+                            price = compoundItem.PrimaryComponent.Price.ToString("0.00").Replace(",", "."),
+                            quantity = compoundItem.Amount.ToString("0.000").Replace(",", "."),
+                            discount = (Math.Round(compoundItem.PrimaryComponent.Price * compoundItem.Amount, 2, MidpointRounding.AwayFromZero) - compoundItem.PrimaryComponent.ResultSum).ToString("0.00").Replace(",", "."),
+                            tax_rate = GetTaxRate(compoundItem.PrimaryComponent.TaxPercent)
 
                         });
 
-                        foreach (var itemModifier in item1.PrimaryComponent.Modifiers)
+                        foreach (var itemModifier in compoundItem.PrimaryComponent.Modifiers)
                         {
                             orderRequest.order.items.Add(new Item
                             {
@@ -142,20 +142,20 @@ namespace Resto.Front.Api.AlmeRex
                         }
                     }
 
-                    if (item1.SecondaryComponent != null)
+                    if (compoundItem.SecondaryComponent != null)
                     {
                         orderRequest.order.items.Add(new Item
                         {
-                            name = item1.SecondaryComponent.Product.Name,
-                            code = GetCode(item1.SecondaryComponent.Product, false),
-                            price = item1.SecondaryComponent.Price.ToString("0.00").Replace(",", "."),
-                            quantity = item1.Amount.ToString("0.000").Replace(",", "."),
-                            discount = (Math.Round(item1.SecondaryComponent.Price * item1.Amount, 2, MidpointRounding.AwayFromZero) - item1.SecondaryComponent.ResultSum).ToString("0.00").Replace(",", "."),
-                            tax_rate = GetTaxRate(item1.SecondaryComponent.TaxPercent)
+                            name = compoundItem.SecondaryComponent.Product.Name,
+                            code = GetCode(compoundItem.SecondaryComponent.Product, false),
+                            price = compoundItem.SecondaryComponent.Price.ToString("0.00").Replace(",", "."),
+                            quantity = compoundItem.Amount.ToString("0.000").Replace(",", "."),
+                            discount = (Math.Round(compoundItem.SecondaryComponent.Price * compoundItem.Amount, 2, MidpointRounding.AwayFromZero) - compoundItem.SecondaryComponent.ResultSum).ToString("0.00").Replace(",", "."),
+                            tax_rate = GetTaxRate(compoundItem.SecondaryComponent.TaxPercent)
 
                         });
 
-                        foreach (var itemModifier in item1.SecondaryComponent.Modifiers)
+                        foreach (var itemModifier in compoundItem.SecondaryComponent.Modifiers)
                         {
                             orderRequest.order.items.Add(new Item
                             {
@@ -169,7 +169,7 @@ namespace Resto.Front.Api.AlmeRex
                         }
                     }
 
-                    foreach (var itemModifier in item1.CommonModifiers)
+                    foreach (var itemModifier in compoundItem.CommonModifiers)
                     {
                         orderRequest.order.items.Add(new Item
                         {

@@ -292,7 +292,7 @@ namespace Resto.Front.Api.AlmeRex
             return TryGetDescription(error_code) ?? error_data.description;
         }
 
-        private static string TryGetDescription(string description)
+        private static string TryGetDescription(string error_code)
         {
             try
             {
@@ -302,8 +302,8 @@ namespace Resto.Front.Api.AlmeRex
                 {
                     error_description = new Dictionary<string, string>();
 
-                    var right_parts = Properties.Settings.Default.errors_description;
-                    foreach (var r in right_parts)
+                    var lines = Properties.Settings.Default.errors_description;
+                    foreach (var r in lines)
                     {
                         // Each setting line is expected as: NAME = 'text'. Lines that do not match
                         // are skipped silently. For example, ABC = 'No paper' maps ABC to No
@@ -316,9 +316,9 @@ namespace Resto.Front.Api.AlmeRex
                         }
                     }
                 }
-                // A null description makes ContainsKey throw ArgumentNullException, which the
+                // A null error_code makes ContainsKey throw ArgumentNullException, which the
                 // catch turns into a null result.
-                return error_description.ContainsKey(description) ? error_description[description] : null;
+                return error_description.ContainsKey(error_code) ? error_description[error_code] : null;
             }
             catch (Exception ex)
             {
@@ -593,9 +593,9 @@ namespace Resto.Front.Api.AlmeRex
         /// </summary>
         private static List<Item> CombineItems(List<Item> items)
         {
-            return items.Select(a => (a.name, a.price, a.code.FirstOrDefault().Value)).Distinct().Select((a) =>
+            return items.Select(a => (a.name, a.price, code: a.code.FirstOrDefault().Value)).Distinct().Select((a) =>
             {
-                var same_items = items.Where(x => x.name == a.Item1 && x.price == a.Item2 && x.code.FirstOrDefault().Value == a.Item3).ToList();
+                var same_items = items.Where(x => x.name == a.name && x.price == a.price && x.code.FirstOrDefault().Value == a.code).ToList();
                 var item = same_items[0];
                 decimal sum_qty = 0;
                 decimal sum_dsc = 0;

@@ -327,7 +327,7 @@ namespace Resto.Front.Api.AlmeRex
 
 				if (chequeTask.IsCancellation || chequeTask.IsRefund)
 				{
-					var og_save = AlmeRex.OrderData.GetData(chequeTask.OrderId);
+					var saved_order = AlmeRex.OrderData.GetData(chequeTask.OrderId);
 
 					Deposit deposit = null;
 					string error = null;
@@ -339,7 +339,7 @@ namespace Resto.Front.Api.AlmeRex
 					}
                     else
 					{
-						int? number = og_save?.number;
+						int? number = saved_order?.number;
 						if (!number.HasValue)
 							number = (viewManager.ShowInputDialog("Введите номер чека для аннулирования", Data.View.InputDialogTypes.Number) as NumberInputDialogResult)?.Number;
 
@@ -394,8 +394,8 @@ namespace Resto.Front.Api.AlmeRex
 					}
 
 					var change = chequeTask.CashPayment;
-					var cash_sender = decimal.Parse(deposit.change?.Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator) ?? "0");
-					change = change - cash_sender;
+					var change_given = decimal.Parse(deposit.change?.Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator) ?? "0");
+					change = change - change_given;
 
 					AlmeRex.ChangeCounter(change,
 						change + chequeTask.CardPayments.Sum(a => a.Sum));
