@@ -96,7 +96,7 @@ namespace Resto.Front.Api.AlmeRex
                         id =>
                         {
                             MilaZaApi.BillCheque(id);
-                            return null as BillCheque;
+                            return null;
                         }));
                 subscriptions.Add(PluginContext.Notifications.OrderChanged.Subscribe(this));
                 //Хранилище данных чека

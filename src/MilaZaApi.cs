@@ -550,28 +550,24 @@ namespace Resto.Front.Api.AlmeRex
             // Mutates the caller's SaleData, so its items list is replaced by the merged one.
             request.sale.items = CombineItems(request.sale.items);
 
-            Message response = null;
+            Message message = new Message
             {
+                address = "ik.service.token.sales.retail",
+                type = MessageType.Send,
+                headers = string.IsNullOrEmpty(email) ?
+                GetHeaders(!isOfdElectronicChequeOnly,
+                    "action", "create_sale",
+                    "token", Token,
+                    "tokens.refresh", "true") :
+                GetHeaders(!isOfdElectronicChequeOnly,
+                    "action", "create_sale",
+                    "token", Token,
+                    "tokens.refresh", "true",
+                    "dreceipt.emails", email),
+                data = JObject.FromObject(request)
+            };
 
-                Message message = new Message
-                {
-                    address = "ik.service.token.sales.retail",
-                    type = MessageType.Send,
-                    headers = string.IsNullOrEmpty(email) ?
-                    GetHeaders(!isOfdElectronicChequeOnly,
-                        "action", "create_sale",
-                        "token", Token,
-                        "tokens.refresh", "true") :
-                    GetHeaders(!isOfdElectronicChequeOnly,
-                        "action", "create_sale",
-                        "token", Token,
-                        "tokens.refresh", "true",
-						"dreceipt.emails", email),
-                    data = JObject.FromObject(request)
-                };
-
-                response = Send(message, out error);
-            }
+            var response = Send(message, out error);
             if (!string.IsNullOrEmpty(error))
                 return null;
  
