@@ -335,7 +335,6 @@ namespace Resto.Front.Api.AlmeRex
 					if (chequeTask.IsRefund)
 					{
                         deposit = MilaZaApi.Refund(GetRefundRequests(chequeTask), out error);
-                        CheckErrorPayment(error);
 					}
                     else
 					{
